@@ -199,3 +199,86 @@ public class FurnaceItemSlot : ItemSlot
         FurnaceVUI.current.UpdateData(transform.GetSiblingIndex());
     }
 }
+public interface IVoxelPlayerUI
+{
+    // Opens or closes the panel; returns the names of the panels it brings along.
+    string[] Toggle(bool e);
+    string BlockName();
+}
+public class FurnaceVUI : MonoBehaviour, IVoxelPlayerUI
+{
+    public static FurnaceVUI current;
+    public string blockName;
+    public string[] IUIToEnable;
+    public Transform content;
+    public Chunk furnaceChunk;
+    public int index;
+    public bool enabled;
+
+    void Awake()
+    {
+        current = this;
+    }
+
+    public string BlockName()
+    {
+        return blockName;
+    }
+
+    public string[] Toggle(bool e)
+    {
+        gameObject.SetActive(e);
+        Cursor.visible = e;
+        Cursor.lockState = e ? CursorLockMode.None : CursorLockMode.Locked;
+
+        // Loads the furnace at the highlighted block into the three slots, each with its own record.
+        if (e && World.current.chunkByPos.TryGetValue(VoxelPlayerController.current.highlightChunk, out furnaceChunk))
+        {
+            index = VoxelPlayerController.current.highlightIndex;
+            if (furnaceChunk.TIDByIndex(index) != null)
+            {
+                FurnaceData fd = new FurnaceData();
+                JsonUtility.FromJsonOverwrite(furnaceChunk.TIDByIndex(index).data, fd);
+                for (int i = 0; i < 3; i++)
+                {
+                    FurnaceItemSlot slot = content.GetChild(i).GetComponent<FurnaceItemSlot>();
+                    slot.toModify = new ItemNameAndQuantity();
+                    if (fd.items[i] != null && fd.items[i].name != null && fd.items[i].name != "")
+                    {
+                        slot.Fill(InventoryController.current.itemByName[fd.items[i].name].item, fd.items[i].quantity);
+                    }
+                    else
+                    {
+                        slot.Clear();
+                    }
+                }
+                enabled = true;
+            }
+        }
+        else
+        {
+            enabled = false;
+        }
+
+        return IUIToEnable;
+    }
+    public void UpdateData(int childIndex)
+    {
+        // Skips writes while no furnace is bound, as during loading.
+        if (!enabled || furnaceChunk.TIDByIndex(index) == null)
+        {
+            return;
+        }
+        FurnaceData fd = new FurnaceData();
+        JsonUtility.FromJsonOverwrite(furnaceChunk.TIDByIndex(index).data, fd);
+        fd.items[childIndex] = content.GetChild(childIndex).GetComponent<FurnaceItemSlot>().toModify;
+        foreach (TID t in furnaceChunk.TIDs)
+        {
+            if (t.index == index)
+            {
+                t.data = JsonUtility.ToJson(fd);
+                t.dataInterface = fd;
+            }
+        }
+    }
+}
