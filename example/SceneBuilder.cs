@@ -25,7 +25,7 @@ public static class SceneBuilder
         world.blocks = new List<Block> { NewBlock("Air", 0, false), NewBlock("Grass", 0.6f, false), NewBlock("Dirt", 0.5f, false), NewBlock("Stone", 3, false), NewBlock("Chest", 1, true), NewBlock("CraftingTable", 1, false), NewBlock("Furnace", 3, true) };
 
         GameObject p = new GameObject("Player");
-        p.transform.position = new Vector3(8.5f, 40, 8.5f);
+        p.transform.position = new Vector3(12.5f, 40, 12.5f);
         CharacterController cc = p.AddComponent<CharacterController>();
         cc.radius = 0.4f;
         cc.height = 1.8f;
@@ -72,10 +72,11 @@ public static class SceneBuilder
         player.inventory = inventory;
         inventory.content = Slots<ItemSlot>(inventory.gameObject, "Inventory", 27);
         inventory.hotbar = Slots<ItemSlot>(inventory.content.gameObject, "Hotbar", 9);
-        Item[] start = { pickaxe, world.blocks[2], world.blocks[4], world.blocks[6], world.blocks[5], lantern };
+        Item[] start = { world.blocks[2], pickaxe, world.blocks[4], world.blocks[6], world.blocks[5], lantern };
+        int[] quantities = { 16, 1, 2, 1, 1, 1 };
         for (int i = 0; i < start.Length; i++)
         {
-            inventory.hotbar.GetChild(i).GetComponent<ItemSlot>().Fill(start[i], i == 1 ? 16 : 1);
+            inventory.hotbar.GetChild(i).GetComponent<ItemSlot>().Fill(start[i], quantities[i]);
         }
 
         CraftingTableVUI hand = Panel<CraftingTableVUI>("Hand");

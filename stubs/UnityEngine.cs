@@ -52,6 +52,9 @@ namespace UnityEngine
             this.x = x;
             this.y = y;
         }
+
+        public override bool Equals(object other) => other is Vector2 v && x == v.x && y == v.y;
+        public override int GetHashCode() => HashCode.Combine(x, y);
     }
 
     public struct Vector3Int
