@@ -109,8 +109,8 @@ namespace Voxel_World_Gen
                 blockByName[blocks[i].name] = blocks[i];
                 blockIDByName[blocks[i].name] = i;
             }
-            string json = FE.Read(savesPath, "PlayerData.txt");
-            if (saveLoad && json != null)
+            string json = saveLoad ? FE.Read(savesPath, "PlayerData.txt") : null;
+            if (json != null)
             {
                 PlayerData pD = JsonUtility.FromJson<PlayerData>(json);
                 VoxelPlayerController.current.transform.position = pD.pos;
