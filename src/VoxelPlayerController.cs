@@ -251,7 +251,7 @@ public class VoxelPlayerController : MonoBehaviour
 
     void Update()
     {
-        if (Input.GetButtonDown("Inventory") && !editingText)
+        if (Input.GetButtonDown("Inventory") && !editingText && !loadingScreen.activeSelf)
         {
 
             paused = !paused;
@@ -301,8 +301,9 @@ public class VoxelPlayerController : MonoBehaviour
         float y = Input.GetAxis("Mouse Y");
 
 
-        // The block raycast only runs after the mouse moves or the world changes, not every frame.
-        if (x != 0 || y != 0)
+        // The block raycast only runs after the mouse or the player moves or the world changes, not
+        // every frame.
+        if (x != 0 || y != 0 || Input.GetAxis("Horizontal") != 0 || Input.GetAxis("Vertical") != 0)
         {
             lookingUpdate = true;
         }
@@ -425,11 +426,11 @@ public class VoxelPlayerController : MonoBehaviour
 
         Vector2 bp = new Vector3(Mathf.Floor(transform.position.x), Mathf.Floor(transform.position.z));
         float s;
-        // Chooses between a fixed seed of 1337 and the world seed depending on whether the column
-        // has a cached noise entry.
+        // A column with no cached noise entry gets its height from the world seed, as its chunks
+        // would.
         if (!BlockGen.noiseByNameByYPos.ContainsKey(bp))
         {
-            s = BlockGen.GetNoise(bp, new FastNoiseLite(1337), "Height");
+            s = BlockGen.GetNoise(new Vector3(bp.x, 0, bp.y), new FastNoiseLite(World.current.seed), "Height");
         }
         else
         {
