@@ -437,7 +437,7 @@ public class VoxelPlayerController : MonoBehaviour
             s = BlockGen.GetNoise(new Vector3(bp.x, 0, bp.y), new FastNoiseLite(World.current.seed), "Height");
         }
 
-        height = BlockGen.HeigthByNoise(s);
+        height = BlockGen.HeightByNoise(s);
 
         // More than 10 blocks below the surface height counts as underground: the sun is off, the
         // torch is on, and ambient light and fog are removed.

@@ -41,7 +41,7 @@ namespace Voxel_World_Gen
         }
 
         // Ground height from 16 to 32.
-        public static int HeigthByNoise(float noise)
+        public static int HeightByNoise(float noise)
         {
             return Mathf.FloorToInt(24 + noise * 8);
         }
@@ -178,7 +178,7 @@ namespace Voxel_World_Gen
                 {
                     BlockGen.noiseByNameByYPos[column] = new Dictionary<string, float> { { "Height", BlockGen.GetNoise(pos, noise, "Height") } };
                 }
-                int height = BlockGen.HeigthByNoise(BlockGen.noiseByNameByYPos[column]["Height"]);
+                int height = BlockGen.HeightByNoise(BlockGen.noiseByNameByYPos[column]["Height"]);
                 chunk.blockIDs[i] = pos.y > height ? 0 : blockIDByName[pos.y == height ? "Grass" : pos.y >= height - 3 ? "Dirt" : "Stone"];
             }
         }

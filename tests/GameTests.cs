@@ -87,7 +87,7 @@ public class GameTests
         SceneBuilder.Frames(200);
         Assert.False(player.loadingScreen.activeSelf);
         Assert.True(World.current.GetChunk(player.transform.position, out Chunk chunk) && chunk.rendered);
-        int height = BlockGen.HeigthByNoise(BlockGen.GetNoise(ground, null, "Height"));
+        int height = BlockGen.HeightByNoise(BlockGen.GetNoise(ground, null, "Height"));
         Assert.Equal(height + 1.9f, player.transform.position.y, 3);
         SceneBuilder.Frames(30);
         Assert.Equal(height + 1.9f, player.transform.position.y, 3);
