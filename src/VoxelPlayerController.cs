@@ -67,7 +67,6 @@ public class VoxelPlayerController : MonoBehaviour
     public float walkSpeed;
     public float sprintSpeed;
     public float jumpHeight;
-    private bool isSprinting;
     bool jumping;
     private bool paused = false;
     [HideInInspector]
@@ -232,7 +231,7 @@ public class VoxelPlayerController : MonoBehaviour
     IEnumerator JumpDelay()
     {
         jumping = true;
-        float disFraction = (0.07f);
+        float disFraction = 0.07f;
         float disPerStep = jumpHeight * disFraction;
         float JH = jumpHeight;
         while (JH > 0)
@@ -330,13 +329,13 @@ public class VoxelPlayerController : MonoBehaviour
         {
             // Direction 3 is the downward check; jumping is allowed only when grounded and no jump
             // is already running.
-            if (physV.CheckDirection(3, 0, out float f) && !jumping)
+            if (physV.CheckDirection(3, 0, out _) && !jumping)
             {
                 StartCoroutine(JumpDelay());
             }
         }
-        cam.Rotate(Vector3.right * -y * 1);
-        cam.Rotate(Vector3.up * x * 1);
+        cam.Rotate(Vector3.right * -y);
+        cam.Rotate(Vector3.up * x);
 
         characterController.Move(Velocity());
         if (Input.GetButton("Tilt Clockwise"))
@@ -480,8 +479,6 @@ public class VoxelPlayerController : MonoBehaviour
             // set again.
             if (!found)
             {
-                placeBlock = new Block();
-                highlightBlock = new Block();
                 placeBlockOBJ.SetActive(false);
                 highlightBlockOBJ.SetActive(false);
                 placeBlock = nullBlock;
@@ -579,7 +576,6 @@ public class VoxelPlayerController : MonoBehaviour
         }
 
         Color original = highlightMat.color;
-        passed = 0;
         while (passed < toDestroy)
         {
             // Releasing the button, moving to another block or losing the highlight cancels the
@@ -704,13 +700,11 @@ public class VoxelPlayerController : MonoBehaviour
             displayChunkDebuggerOBJ.transform.position = highlightChunk + (Vector3.one * (ChunkInfo.size / 2));
             // The scale is very slightly larger than the chunk so its faces do not sit on the
             // chunk's own faces.
-            displayChunkDebuggerOBJ.transform.localScale = Vector3.one * ((float)ChunkInfo.size) * 1.0001f;
+            displayChunkDebuggerOBJ.transform.localScale = Vector3.one * ChunkInfo.size * 1.0001f;
         }
     }
     public void DisplayBlock()
     {
-        Chunk current;
-        World.current.GetChunk(highlightChunk, out current);
         displayBlockDebuggerOBJ.SetActive(true);
         displayBlockDebuggerOBJ.transform.GetChild(0).GetComponent<TMP_Text>().text = "Block: " + highlightBlock.name;
         displayBlockDebuggerOBJ.transform.GetChild(2).GetComponent<TMP_Text>().text = "Chunk Index: " + highlightIndex.ToString();

@@ -17,14 +17,14 @@ public class ChestItemSlot : ItemSlot
 
     public override int Add(int quan)
     {
-        int temp = (base.Add(quan));
+        int temp = base.Add(quan);
         toUpdate.UpdateData(transform.GetSiblingIndex());
         return temp;
     }
 
     public override int Split(int request)
     {
-        int temp = (base.Split(request));
+        int temp = base.Split(request);
         toUpdate.UpdateData(transform.GetSiblingIndex());
         return temp;
     }
@@ -165,7 +165,7 @@ public class FurnaceItemSlot : ItemSlot
 
     public override int Add(int quan)
     {
-        int temp = (base.Add(quan));
+        int temp = base.Add(quan);
         toModify.quantity = quantity;
         FurnaceVUI.current.UpdateData(transform.GetSiblingIndex());
         return temp;
@@ -174,7 +174,7 @@ public class FurnaceItemSlot : ItemSlot
 
     public override int Split(int request)
     {
-        int temp = (base.Split(request));
+        int temp = base.Split(request);
         toModify.quantity = quantity;
         if (item == null)
         {
