@@ -15,7 +15,7 @@ namespace UnityEngine
     {
         public float x, y, z;
 
-        public Vector3(float x, float y, float z = 0)
+        public Vector3(float x, float y, float z)
         {
             this.x = x;
             this.y = y;
@@ -35,8 +35,6 @@ namespace UnityEngine
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
         public static bool operator ==(Vector3 a, Vector3 b) => a.x == b.x && a.y == b.y && a.z == b.z;
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
-        public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-        public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
 
         public override bool Equals(object other) => other is Vector3 v && this == v;
         public override int GetHashCode() => HashCode.Combine(x, y, z);
