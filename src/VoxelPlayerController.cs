@@ -517,11 +517,11 @@ public class VoxelPlayerController : MonoBehaviour
         }
         if (placeBlock.name == "Air" && highlightBlock.name != "Air" && highlightBlock.name != "null")
         {
-            ItemSlot is1 = inventory.HotbarSelectedSlot;
+            ItemSlot heldSlot = inventory.HotbarSelectedSlot;
 
             Chunk current;
             World.current.GetChunk(placeChunk, out current);
-            if (is1.item != null && World.current.blockByName.ContainsKey(is1.item.name))
+            if (heldSlot.item != null && World.current.blockByName.ContainsKey(heldSlot.item.name))
             {
 
                 placeBlockOBJ.SetActive(true);
@@ -530,21 +530,21 @@ public class VoxelPlayerController : MonoBehaviour
 
                     // Items with a game-object form are refused before placing, so no voxel is
                     // written for them.
-                    if (conversionGameObjectTable.ContainsKey(is1.item.name))
+                    if (conversionGameObjectTable.ContainsKey(heldSlot.item.name))
                     {
                         Debug.Log("GameObjects Not available. Should we be trying to enable them?");
                         return;
                     }
-                    current.PlaceBlock(placeIndex, World.current.blockIDByName[is1.item.name]);
+                    current.PlaceBlock(placeIndex, World.current.blockIDByName[heldSlot.item.name]);
                     // Blocks flagged isTID need a companion type named
                     // "Voxel_World_Gen.<name>Data" that implements ITypeIndexData to create their
                     // stored data at the world position.
-                    if (World.current.blockByName[is1.item.name].isTID)
+                    if (World.current.blockByName[heldSlot.item.name].isTID)
                     {
-                        (System.Activator.CreateInstance(System.Type.GetType("Voxel_World_Gen." + is1.item.name + "Data")) as ITypeIndexData).Create(placeChunk + ChunkInfo.localPosByIndex(placeIndex));
+                        (System.Activator.CreateInstance(System.Type.GetType("Voxel_World_Gen." + heldSlot.item.name + "Data")) as ITypeIndexData).Create(placeChunk + ChunkInfo.localPosByIndex(placeIndex));
                     }
                     // Removes one item from the held stack after placing.
-                    is1.Split(1);
+                    heldSlot.Split(1);
                     lookingUpdate = true;
                 }
             }
