@@ -423,10 +423,10 @@ public class VoxelPlayerController : MonoBehaviour
     {
         int height;
 
-        Vector2 bp = new Vector2(Mathf.Floor(transform.position.x), Mathf.Floor(transform.position.z));
+        Vector3 bp = new Vector3(Mathf.Floor(transform.position.x), 0, Mathf.Floor(transform.position.z));
         // A column with no cached noise entry gets its height from the world seed, as its chunks
         // would.
-        float s = BlockGen.GetNoise(new Vector3(bp.x, 0, bp.y), new FastNoiseLite(World.current.seed), "Height");
+        float s = BlockGen.GetNoise(bp, new FastNoiseLite(World.current.seed), "Height");
 
         height = BlockGen.HeightByNoise(s);
 
